@@ -83,8 +83,9 @@ namespace ColorVeil
                     {
                         // Trackbar positions 0..100 are hundredths of opacity; e.g. a saved 0.7
                         // becomes 70. A stored value outside 0..1 gives a position the trackbar
-                        // rejects, since its range is 0..100.
-                        opacityTrackBar.Value = (int)(x * 100);
+                        // rejects, since its range is 0..100. Rounded, since 0.29 * 100 is
+                        // 28.999..., which would truncate to 28.
+                        opacityTrackBar.Value = (int)Math.Round(x * 100);
                     }, null);
                 
                 return true;
