@@ -18,7 +18,7 @@ namespace ColorVeil
         private Label visibilityLabel;
         private RadioButton visibleRadioButton;
         private RadioButton invisibleRadioButton;
-        private Label label1;
+        private Label colorLabel;
         private Button browseColorButton;
         private Button randomColorButton;
         private Label opacityLabel;
@@ -34,7 +34,7 @@ namespace ColorVeil
         private MenuItem copyrightMenuItem;
         private MenuItem urlMenuItem;
         private MenuItem developerMenuItem;
-        private MenuItem menuItem2;
+        private MenuItem separatorMenuItem;
         private Button closeButton;
 
         public SettingsForm()
@@ -213,7 +213,7 @@ namespace ColorVeil
             this.visibilityLabel = new Label();
             this.visibleRadioButton = new RadioButton();
             this.invisibleRadioButton = new RadioButton();
-            this.label1 = new Label();
+            this.colorLabel = new Label();
             this.colorSamplePanel = new Panel();
             this.browseColorButton = new Button();
             this.randomColorButton = new Button();
@@ -229,7 +229,7 @@ namespace ColorVeil
             this.versionMenuItem = new MenuItem();
             this.copyrightMenuItem = new MenuItem();
             this.developerMenuItem = new MenuItem();
-            this.menuItem2 = new MenuItem();
+            this.separatorMenuItem = new MenuItem();
             this.urlMenuItem = new MenuItem();
             this.flowLayoutPanel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.opacityTrackBar)).BeginInit();
@@ -254,7 +254,7 @@ namespace ColorVeil
             this.flowLayoutPanel1.Controls.Add(this.visibilityLabel);
             this.flowLayoutPanel1.Controls.Add(this.visibleRadioButton);
             this.flowLayoutPanel1.Controls.Add(this.invisibleRadioButton);
-            this.flowLayoutPanel1.Controls.Add(this.label1);
+            this.flowLayoutPanel1.Controls.Add(this.colorLabel);
             this.flowLayoutPanel1.Controls.Add(this.colorSamplePanel);
             this.flowLayoutPanel1.Controls.Add(this.browseColorButton);
             this.flowLayoutPanel1.Controls.Add(this.randomColorButton);
@@ -304,16 +304,16 @@ namespace ColorVeil
             this.invisibleRadioButton.UseVisualStyleBackColor = true;
             this.invisibleRadioButton.CheckedChanged += new EventHandler(this.EventVisibleRadioButtonCheckedChanged);
             // 
-            // label1
+            // colorLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new Point(23, 76);
-            this.label1.MinimumSize = new Size(100, 36);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(100, 36);
-            this.label1.TabIndex = 3;
-            this.label1.Text = "Color:";
-            this.label1.TextAlign = ContentAlignment.MiddleLeft;
+            this.colorLabel.AutoSize = true;
+            this.colorLabel.Location = new Point(23, 76);
+            this.colorLabel.MinimumSize = new Size(100, 36);
+            this.colorLabel.Name = "colorLabel";
+            this.colorLabel.Size = new Size(100, 36);
+            this.colorLabel.TabIndex = 3;
+            this.colorLabel.Text = "Color:";
+            this.colorLabel.TextAlign = ContentAlignment.MiddleLeft;
             // 
             // colorSamplePanel
             // 
@@ -438,7 +438,7 @@ namespace ColorVeil
                 this.versionMenuItem,
                 this.copyrightMenuItem,
                 this.developerMenuItem,
-                this.menuItem2,
+                this.separatorMenuItem,
                 this.urlMenuItem});
             // 
             // nameMenuItem
@@ -465,10 +465,10 @@ namespace ColorVeil
             this.developerMenuItem.Index = 3;
             this.developerMenuItem.Text = "Torlevex";
             // 
-            // menuItem2
+            // separatorMenuItem
             // 
-            this.menuItem2.Index = 4;
-            this.menuItem2.Text = "-";
+            this.separatorMenuItem.Index = 4;
+            this.separatorMenuItem.Text = "-";
             // 
             // urlMenuItem
             // 
