@@ -153,7 +153,7 @@ namespace ColorVeil
             }
         }
 
-        private void EventRandomButtonClick(object sender, EventArgs e)
+        private void EventRandomColorButtonClick(object sender, EventArgs e)
         {
             SetRandomColor();
         }
@@ -345,7 +345,7 @@ namespace ColorVeil
             this.randomColorButton.TabIndex = 6;
             this.randomColorButton.Text = "&Random";
             this.randomColorButton.UseVisualStyleBackColor = true;
-            this.randomColorButton.Click += new EventHandler(this.EventRandomButtonClick);
+            this.randomColorButton.Click += new EventHandler(this.EventRandomColorButtonClick);
             // 
             // opacityLabel
             // 
