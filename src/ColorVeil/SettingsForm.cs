@@ -54,9 +54,8 @@ namespace ColorVeil
 
         public void SetRandomColor()
         {
-            Color color = Color.FromArgb(random.Next(256), random.Next(256), random.Next(256));
             // Keeps the sample panel and the veil the same color.
-            MainForm.TheMainForm.BackColor = colorSamplePanel.BackColor = color;
+            MainForm.TheMainForm.BackColor = colorSamplePanel.BackColor = Color.FromArgb(random.Next(256), random.Next(256), random.Next(256));
         }
 
         /// <summary>
@@ -414,7 +413,7 @@ namespace ColorVeil
             // 
             // aboutButton
             // 
-            this.aboutButton.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            this.aboutButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.aboutButton.FlatAppearance.BorderSize = 0;
             this.aboutButton.FlatStyle = FlatStyle.Flat;
             this.aboutButton.ForeColor = SystemColors.ControlDarkDark;
